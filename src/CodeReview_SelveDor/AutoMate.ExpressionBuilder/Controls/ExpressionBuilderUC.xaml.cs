@@ -209,8 +209,8 @@ namespace AutoMate.ExpressionBuilder
                             exp.Expressions.Add(new ExpressionViewModel(e));
                     }
 
-                    if (toInsert.Children.Count > 0)
-                        MergeExpressionGroup(exp, (from gx in toInsert.Children select gx).First());
+                    foreach (ExpressionGroup gx in toInsert.Children)
+                        MergeExpressionGroup(exp, gx);
                     return;
                 }
             }
