@@ -103,22 +103,22 @@ namespace AutoMate.ExpressionBuilder
         {
             startIndex = text.IndexOf("(") + 1;
             int commaIndex = text.IndexOf(",", startIndex);
-            int rppindex = text.IndexOf(")", startIndex);
+            int closingParenIndex = text.IndexOf(")", startIndex);
 
-            if (commaIndex == -1 && rppindex == -1)
+            if (commaIndex == -1 && closingParenIndex == -1)
             {
                 startIndex = endIndex = text.Length;  
             }
             else if(commaIndex == -1)
             {
-                endIndex = rppindex;
+                endIndex = closingParenIndex;
             }
-            else if (rppindex == -1)
+            else if (closingParenIndex == -1)
             {
                 endIndex = commaIndex;
             }
             else 
-                endIndex = Math.Min(commaIndex, rppindex);
+                endIndex = Math.Min(commaIndex, closingParenIndex);
          
         }
 
@@ -134,8 +134,8 @@ namespace AutoMate.ExpressionBuilder
 
         void Operator_Clicked(object sender, RoutedEventArgs e)
         {
-            Button sendr = sender as Button;
-            InsertExpression(" " + sendr.Content + " ");
+            Button button = sender as Button;
+            InsertExpression(" " + button.Content + " ");
         }
 
         void btnInsert_Click(object sender, RoutedEventArgs e)
@@ -192,25 +192,25 @@ namespace AutoMate.ExpressionBuilder
             if (tree == null || toInsert == null)
                 return;
 
-            foreach (ExpressionGroupViewModel exp in tree.Children)
+            foreach (ExpressionGroupViewModel group in tree.Children)
             {
-                if (exp.ID == toInsert.ID)
+                if (group.ID == toInsert.ID)
                 {
                     // Add the expressions
-                    foreach (Expression e in toInsert.Expressions)
+                    foreach (Expression expression in toInsert.Expressions)
                     {
                         bool found = false;
-                        foreach (ExpressionViewModel vw in exp.Expressions)
+                        foreach (ExpressionViewModel existing in group.Expressions)
                         {
-                           if (vw.Text == e.Text)
+                           if (existing.Text == expression.Text)
                                found = true;
                         }
                         if (!found)
-                            exp.Expressions.Add(new ExpressionViewModel(e));
+                            group.Expressions.Add(new ExpressionViewModel(expression));
                     }
 
-                    foreach (ExpressionGroup gx in toInsert.Children)
-                        MergeExpressionGroup(exp, gx);
+                    foreach (ExpressionGroup child in toInsert.Children)
+                        MergeExpressionGroup(group, child);
                     return;
                 }
             }
@@ -259,13 +259,13 @@ namespace AutoMate.ExpressionBuilder
                 ExpressionViewModel exp = expList.SelectedItem as ExpressionViewModel;
                 if (exp != null)
                 {
-                    int HelpID = -1;
+                    int helpID = -1;
                     if (!String.IsNullOrEmpty(exp.HelpId))
-                        HelpID = OnHelpIDRequested(exp.HelpId);
+                        helpID = OnHelpIDRequested(exp.HelpId);
                     else
-                        HelpID = OnHelpIDRequested(exp.Text);
+                        helpID = OnHelpIDRequested(exp.Text);
 
-                    if (HelpID == -1)
+                    if (helpID == -1)
                     {
                         OnHelpIDRequested(EB_HELPNAME);
                     }
