@@ -1,8 +1,11 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Media;
 
 namespace AutoMate.ExpressionBuilder
 {
@@ -58,10 +61,10 @@ namespace AutoMate.ExpressionBuilder
             }
             set
             {
-                expText.TextChanged -= new TextChangedEventHandler(expText_TextChanged_1);
-                expText.Text = value.Trim(new Char[] { '%'});    
+                expText.TextChanged -= expText_TextChanged_1;
+                expText.Text = value.Trim('%');
                 expText.SelectAll();
-                expText.TextChanged += new TextChangedEventHandler(expText_TextChanged_1);
+                expText.TextChanged += expText_TextChanged_1;
             }
         }
 
@@ -296,17 +299,17 @@ namespace AutoMate.ExpressionBuilder
 
     #endregion
 
-    [System.Windows.Data.ValueConversion(typeof(string), typeof(System.Windows.Media.DrawingBrush))]
-    public class VectorImageConverter : System.Windows.Data.IValueConverter
+    [ValueConversion(typeof(string), typeof(DrawingBrush))]
+    public class VectorImageConverter : IValueConverter
     {
-        internal System.Windows.ResourceDictionary resourceDictionary = new System.Windows.ResourceDictionary();
+        internal ResourceDictionary resourceDictionary = new ResourceDictionary();
 
         public VectorImageConverter()
         {
             resourceDictionary.Source = new Uri("pack://application:,,,/AutoMate.ExpressionBuilder;component/Graphics/VectorGraphics.xaml");
         }
 
-        object System.Windows.Data.IValueConverter.Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        object IValueConverter.Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             string vectorKey = value as string;
             if (vectorKey == null)
@@ -318,7 +321,7 @@ namespace AutoMate.ExpressionBuilder
                 return null;
         }
 
-        object System.Windows.Data.IValueConverter.ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        object IValueConverter.ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             throw new NotImplementedException("No conversion for DrawingBrush to Vector Key");
         }
