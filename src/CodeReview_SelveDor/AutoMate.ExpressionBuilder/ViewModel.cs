@@ -103,7 +103,7 @@ namespace AutoMate.ExpressionBuilder
     #region Expression
     public class ExpressionViewModel : ViewModelBase
     {
-        Expression _expression { get; set; }
+        Expression _expression;
 
         public ExpressionViewModel(Expression exp)
         {
